@@ -5,7 +5,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using LanriZo.Velsatec.WinForm;
+using LanriZo.Seewo.WinForm;
 using Newtonsoft.Json;
 
 namespace LanriZo.Live.Server
@@ -66,7 +66,7 @@ namespace LanriZo.Live.Server
                     return;
                 }
 
-                dynamic result =JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["VelsatecUrl"] + "/api/live-room/GetTeacherTodayCourses", "", "GET", accessToken));
+                dynamic result =JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["SeewoUrl"] + "/api/live-room/GetTeacherTodayCourses", "", "GET", accessToken));
                 // The code is compared as text, so a numeric 401 and a string "401" both match.
                 if(result.code.ToString() == "401")
                 {
@@ -153,7 +153,7 @@ namespace LanriZo.Live.Server
                     return;
                 }
 
-                dynamic result = JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["VelsatecUrl"] + $"/api/live-room/add", body, "POST", accessToken));
+                dynamic result = JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["SeewoUrl"] + $"/api/live-room/add", body, "POST", accessToken));
                 if (result.code.ToString() == "401")
                 {
                     this.Invoke(new Action(() =>

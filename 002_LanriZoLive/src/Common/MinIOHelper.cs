@@ -1,6 +1,7 @@
 using LanriZo.Live.Server.Dtos;
 using Minio;
 using Minio.DataModel;
+using Minio.DataModel.Args;
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +16,7 @@ namespace LanriZo.Live.Common
         /// webconfig is unset, that first use fails with a TypeInitializationException. The
         /// endpoint is host:port joined from two keys, and SSL is required.
         /// </summary>
-        private static MinioClient minio = new MinioClient().WithEndpoint(AppSetting.webconfig["Minio:MonioIp"]+":"+AppSetting.webconfig["Minio:EndPoint"])
+        private static IMinioClient minio = new MinioClient().WithEndpoint(AppSetting.webconfig["Minio:MonioIp"]+":"+AppSetting.webconfig["Minio:EndPoint"])
                           .WithCredentials(AppSetting.webconfig["Minio:AccessKey"], AppSetting.webconfig["Minio:SecretKey"])
                           .WithSSL(true)
                           .Build();

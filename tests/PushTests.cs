@@ -1,0 +1,94 @@
+using agora.rtc;
+using LanriZo.Live.Common;
+using LanriZo.Live.Server;
+using LanriZo.Live.Server.Dtos;
+using AgileConfig.Client;
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+public class PushTests
+{
+    static RtcEngine Engine => (RtcEngine)AgoraRtcEngine.CreateAgoraRtcEngine();
+
+    [Fact]
+    public void OpeningJoinsTheRoomAsBroadcasterAndPreviews()
+    {
+        Ui.Run(() =>
+        {
+            PushForm push = Ui.Show(new PushForm("room-7", 1000123456789, false));
+            Assert.Equal("room-7", Engine.Channel);
+            Assert.Equal(123456789u, Engine.Uid);
+            Assert.Equal(CLIENT_ROLE_TYPE.CLIENT_ROLE_BROADCASTER, Engine.Role);
+            Assert.True(Engine.Previewing);
+            Assert.Equal((ulong)push.Controls.OfType<Panel>().Single().Handle.ToInt64(), Engine.LocalCanvas.view);
+        });
+    }
+
+    [Fact]
+    public void StartLiveUsesCameraForCourseRoomsAndScreenOtherwise()
+    {
+        Ui.Run(() =>
+        {
+            Ui.Type(Ui.Show(new RoomListForm()), "winform.LoadPush(\"8\",\"1000123456789\",\"11\")");
+            Engine.MuteLocalVideoStream(true);
+            Ui.Type(Ui.Open<PushForm>(), "winform.StartLive()");
+            Assert.True(Engine.LocalVideoEnabled && !Engine.Muted && !Engine.ScreenCapturing);
+            Assert.Equal(1920, Engine.Encoder.dimensions.width);
+            Assert.Equal(5730, Engine.Encoder.bitrate);
+            Assert.Equal("8", Engine.RemoteCanvas.channelId);
+        });
+        foreach (string courseId in new[] { "0", "" })
+            Ui.Run(() =>
+            {
+                Ui.Type(Ui.Show(new RoomListForm()), "winform.LoadPush(\"9\",\"1000123456789\",\"" + courseId + "\")");
+                Ui.Type(Ui.Open<PushForm>(), "winform.StartLive()");
+                Assert.True(Engine.ScreenCapturing);
+                Engine.LeaveChannel();
+            });
+    }
+
+    [Fact]
+    public void StopLiveMutesAndLeaveReturnsToTheList()
+    {
+        Ui.Run(() =>
+        {
+            PushForm push = Ui.Show(new PushForm("room-9", 1000123456789, true));
+            Ui.Type(push, "winform.StartLive()");
+            Ui.Type(push, "winform.StopLive()");
+            Assert.True(Engine.Muted);
+            Assert.Equal("room-9", Engine.Channel);
+            Ui.Type(push, "winform.Leave()");
+            Assert.Null(Engine.Channel);
+            Assert.False(Engine.Previewing || Engine.LocalVideoEnabled);
+            Assert.NotNull(Ui.Open<RoomListForm>());
+            Assert.Null(Ui.Open<PushForm>());
+        });
+    }
+
+    [Fact]
+    public void EmptyAppIdFailsToJoin()
+    {
+        ConfigClient config = AppSetting.webconfig;
+        File.WriteAllText("noAppId.json", "{\"Agora:AppId\": \"\"}");
+        AppSetting.webconfig = new ConfigClient("noAppId.json");
+        try
+        {
+            Ui.Run(() => Assert.Equal("加入直播间失败", Ui.Message(() => Ui.Show(new PushForm("room-10", 1000123456789, false)))));
+        }
+        finally
+        {
+            AppSetting.webconfig = config;
+        }
+    }
+
+    [Fact]
+    public void GetUserIdKeepsTheLastNineDigits()
+    {
+        AgoraHelper agora = new AgoraHelper("test");
+        Assert.Equal(567890123u, agora.GetUserId(1234567890123));
+        Assert.Throws<ArgumentOutOfRangeException>(() => agora.GetUserId(12345678));
+    }
+}
