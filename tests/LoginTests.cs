@@ -11,8 +11,11 @@ public class LoginTests
         Ui.Run(() =>
         {
             MemoryCacheHelper.DelCacheItem("token");
+            MemoryCacheHelper.CreatePolicy("token", "stale", TimeSpan.FromHours(1), null);
             Ui.SignIn();
-            Assert.False(string.IsNullOrEmpty(MemoryCacheHelper.GetCacheItem<string>("token")));
+            string token = MemoryCacheHelper.GetCacheItem<string>("token");
+            Assert.NotNull(token);
+            Assert.NotEqual("stale", token);
             Assert.False(LoginForm.loginForm.Visible);
             Assert.NotNull(Ui.Open<RoomListForm>());
         });
