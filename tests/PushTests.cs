@@ -11,19 +11,17 @@ using Xunit;
 
 public class PushTests
 {
-    static RtcEngine Engine => (RtcEngine)AgoraRtcEngine.CreateAgoraRtcEngine();
-
     [Fact]
     public void OpeningJoinsTheRoomAsBroadcasterAndPreviews()
     {
         Ui.Run(() =>
         {
             PushForm push = Ui.Show(new PushForm("room-7", 1000123456789, false));
-            Assert.Equal("room-7", Engine.Channel);
-            Assert.Equal(123456789u, Engine.Uid);
-            Assert.Equal(CLIENT_ROLE_TYPE.CLIENT_ROLE_BROADCASTER, Engine.Role);
-            Assert.True(Engine.Previewing);
-            Assert.Equal((ulong)push.Controls.OfType<Panel>().Single().Handle.ToInt64(), Engine.LocalCanvas.view);
+            Assert.Equal("room-7", Ui.Engine.Channel);
+            Assert.Equal(123456789u, Ui.Engine.Uid);
+            Assert.Equal(CLIENT_ROLE_TYPE.CLIENT_ROLE_BROADCASTER, Ui.Engine.Role);
+            Assert.True(Ui.Engine.Previewing);
+            Assert.Equal((ulong)push.Controls.OfType<Panel>().Single().Handle.ToInt64(), Ui.Engine.LocalCanvas.view);
         });
     }
 
@@ -33,20 +31,20 @@ public class PushTests
         Ui.Run(() =>
         {
             Ui.Type(Ui.Show(new RoomListForm()), "winform.LoadPush(\"8\",\"1000123456789\",\"11\")");
-            Engine.MuteLocalVideoStream(true);
+            Ui.Engine.MuteLocalVideoStream(true);
             Ui.Type(Ui.Open<PushForm>(), "winform.StartLive()");
-            Assert.True(Engine.LocalVideoEnabled && !Engine.Muted && !Engine.ScreenCapturing);
-            Assert.Equal(1920, Engine.Encoder.dimensions.width);
-            Assert.Equal(5730, Engine.Encoder.bitrate);
-            Assert.Equal("8", Engine.RemoteCanvas.channelId);
+            Assert.True(Ui.Engine.LocalVideoEnabled && !Ui.Engine.Muted && !Ui.Engine.ScreenCapturing);
+            Assert.Equal(1920, Ui.Engine.Encoder.dimensions.width);
+            Assert.Equal(5730, Ui.Engine.Encoder.bitrate);
+            Assert.Equal("8", Ui.Engine.RemoteCanvas.channelId);
         });
         foreach (string courseId in new[] { "0", "" })
             Ui.Run(() =>
             {
                 Ui.Type(Ui.Show(new RoomListForm()), "winform.LoadPush(\"9\",\"1000123456789\",\"" + courseId + "\")");
                 Ui.Type(Ui.Open<PushForm>(), "winform.StartLive()");
-                Assert.True(Engine.ScreenCapturing);
-                Engine.LeaveChannel();
+                Assert.True(Ui.Engine.ScreenCapturing);
+                Ui.Engine.LeaveChannel();
             });
     }
 
@@ -58,11 +56,11 @@ public class PushTests
             PushForm push = Ui.Show(new PushForm("room-9", 1000123456789, true));
             Ui.Type(push, "winform.StartLive()");
             Ui.Type(push, "winform.StopLive()");
-            Assert.True(Engine.Muted);
-            Assert.Equal("room-9", Engine.Channel);
+            Assert.True(Ui.Engine.Muted);
+            Assert.Equal("room-9", Ui.Engine.Channel);
             Ui.Type(push, "winform.Leave()");
-            Assert.Null(Engine.Channel);
-            Assert.False(Engine.Previewing || Engine.LocalVideoEnabled);
+            Assert.Null(Ui.Engine.Channel);
+            Assert.False(Ui.Engine.Previewing || Ui.Engine.LocalVideoEnabled);
             Assert.NotNull(Ui.Open<RoomListForm>());
             Assert.Null(Ui.Open<PushForm>());
         });

@@ -1,4 +1,3 @@
-using agora.rtc;
 using LanriZo.Live.Common;
 using LanriZo.Live.Server;
 using Newtonsoft.Json;
@@ -76,8 +75,7 @@ public class RoomTests
             Ui.SignIn();
             Ui.Type(Ui.Show(new RoomSettingForm()), "winform.Confirm(" + JsonConvert.SerializeObject(name) + ",\"张老师\",12,\"08:00-09:00\")");
             Ui.Type(Ui.Open<PushForm>(), "winform.StartLive()");
-            RtcEngine engine = (RtcEngine)AgoraRtcEngine.CreateAgoraRtcEngine();
-            Assert.Equal(engine.Channel, engine.RemoteCanvas.channelId);
+            Assert.Equal(Ui.Engine.Channel, Ui.Engine.RemoteCanvas.channelId);
             Assert.Null(Ui.Open<RoomSettingForm>());
             string page = Ui.Type(Ui.Show(new RoomListForm()), "winform.LoadData()").Text;
             Assert.Contains("\"courseId\":12,\"name\":\"" + name + "\",\"teacherName\":\"张老师\",\"timePeriod\":\"08:00-09:00\"", page);

@@ -10,12 +10,6 @@ using Xunit;
 
 public class StorageTests
 {
-    static StorageTests()
-    {
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        AppSetting.webconfig = new ConfigClient("appsettings.json");
-    }
-
     static string Url(string name) => "https://127.0.0.1:19000/live/" + name;
 
     [Fact]

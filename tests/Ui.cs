@@ -1,5 +1,6 @@
 // 测试助手：窗体都在同一个界面线程上创建和调用；在 WebView2 替身里输入页面会做的调用。
 using AgileConfig.Client;
+using agora.rtc;
 using LanriZo.Live.Server;
 using LanriZo.Live.Server.Dtos;
 using Microsoft.Web.WebView2.WinForms;
@@ -12,15 +13,27 @@ using System.Threading;
 using System.Windows.Forms;
 
 [assembly: Xunit.v3.Parallelization(Mode = Xunit.Sdk.ParallelMode.None)]
+[assembly: Xunit.AssemblyFixture(typeof(Settings))]
+
+/// <summary>所有测试之前：像程序从输出目录启动那样，从那里读设置</summary>
+public class Settings
+{
+    public Settings()
+    {
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        AppSetting.webconfig = new ConfigClient("appsettings.json");
+    }
+}
 
 static class Ui
 {
     static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
 
+    /// <summary>声网替身的共享引擎，从它读出窗体做了什么</summary>
+    public static RtcEngine Engine => (RtcEngine)AgoraRtcEngine.CreateAgoraRtcEngine();
+
     static Ui()
     {
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        AppSetting.webconfig = new ConfigClient("appsettings.json");
         Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
         thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
