@@ -87,6 +87,25 @@ public class PushTests
     {
         AgoraHelper agora = new AgoraHelper("test");
         Assert.Equal(567890123u, agora.GetUserId(1234567890123));
-        Assert.Throws<ArgumentOutOfRangeException>(() => agora.GetUserId(12345678));
+        Assert.Equal(12345678u, agora.GetUserId(12345678));
+    }
+
+    [Fact]
+    public void TakeSnapShotSavesTheCoverOnTheDesktop()
+    {
+        string desktop = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
+        try
+        {
+            AgoraHelper agora = new AgoraHelper("test");
+            agora.JoinChannel("room-11", 1000123456789);
+            agora.TakeSnapShot();
+            Assert.True(File.Exists(Path.Combine(desktop, "cover.jpg")));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null);
+            Directory.Delete(desktop, true);
+        }
     }
 }

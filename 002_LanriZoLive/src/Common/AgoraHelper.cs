@@ -39,13 +39,12 @@ namespace LanriZo.Live.Common
 
         /// <summary>
         /// Keeps the last 9 decimal digits, which always fit in a uint. For example, 1234567890123
-        /// becomes 567890123. Values with fewer than 9 digits make Substring throw
-        /// ArgumentOutOfRangeException.
+        /// becomes 567890123. Values with fewer than 9 digits are kept whole.
         /// </summary>
         public uint GetUserId(long uid)
         {
             string uidStr = uid.ToString();
-            return Convert.ToUInt32(uidStr.Substring(uidStr.Length-9,9));
+            return Convert.ToUInt32(uidStr.Length > 9 ? uidStr.Substring(uidStr.Length-9,9) : uidStr);
         }
 
         /// <summary>
@@ -130,7 +129,7 @@ namespace LanriZo.Live.Common
 
         public void TakeSnapShot()
         {
-            string filePath = "C:\\Users\\Administrator\\Desktop\\cover.jpg";
+            string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "cover.jpg");
             agora.TakeSnapshot(_channelId, _uid, filePath);
         }
 

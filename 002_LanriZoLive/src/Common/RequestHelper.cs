@@ -49,7 +49,7 @@ namespace LanriZo.Live.Common
                     // ContentLength must be set before the request stream is opened.
                     httpWebRequest.ContentLength = buffer.Length;
 
-                    httpWebRequest.GetRequestStream().Write(buffer, 0, buffer.Length); ;
+                    using (Stream requestStream = httpWebRequest.GetRequestStream()) requestStream.Write(buffer, 0, buffer.Length);
                 }
 
                 try
@@ -75,6 +75,7 @@ namespace LanriZo.Live.Common
                 }
                 catch (WebException ex)
                 {
+                    ex.Response?.Close();
                     throw new Exception(ex.Message);
                 }
 
