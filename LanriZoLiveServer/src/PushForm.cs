@@ -45,7 +45,7 @@ namespace LanriZo.Live.Server
             webview.Source = new Uri(url);
             webview.Dock = DockStyle.Bottom;
             webview.Height = 80;
-            webview.CoreWebView2InitializationCompleted += (a, b) =>
+            webview.CoreWebView2InitializationCompleted += (sender, e) =>
             {
                 webview.CoreWebView2.AddHostObjectToScript("winform", new PushFormCmd(this));
             };

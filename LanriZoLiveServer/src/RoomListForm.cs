@@ -26,7 +26,7 @@ namespace LanriZo.Live.Server
             webview.Source = new Uri(localPath);
             this.webview.Dock = System.Windows.Forms.DockStyle.Fill;
             //----------------------------webview2---------------------------
-            webview.CoreWebView2InitializationCompleted += new EventHandler<CoreWebView2InitializationCompletedEventArgs>((at, be) =>
+            webview.CoreWebView2InitializationCompleted += new EventHandler<CoreWebView2InitializationCompletedEventArgs>((sender, e) =>
             {
                 //访问本地对象
                 webview.CoreWebView2.AddHostObjectToScript("winform", new RoomListFormCmd(this));

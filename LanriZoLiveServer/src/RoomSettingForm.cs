@@ -32,7 +32,7 @@ namespace LanriZo.Live.Server
             string url = System.Environment.CurrentDirectory + "\\html\\roomSetting.html";
             webview.Source = new Uri(url);
             webview.Dock = DockStyle.Fill;
-            webview.CoreWebView2InitializationCompleted += (a, b) =>
+            webview.CoreWebView2InitializationCompleted += (sender, e) =>
             {
                 // CoreWebView2 is null until initialization completes, so the host object can only
                 // be registered here. Page script reaches it under the name "winform".

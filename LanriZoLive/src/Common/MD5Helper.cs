@@ -9,7 +9,7 @@ namespace LanriZo.Live.Common
         /// <summary>
         /// A single MD5 instance is shared by all calls.
         /// </summary>
-        private static MD5 Hanlder { get; } = new MD5CryptoServiceProvider();
+        private static MD5 Handler { get; } = new MD5CryptoServiceProvider();
 
         /// <summary>
         /// Hashes the UTF-8 bytes. The 16-byte digest becomes 32 uppercase hex characters.
@@ -17,7 +17,7 @@ namespace LanriZo.Live.Common
         public static string MD5(this string source)
         {
             byte[] sor = Encoding.UTF8.GetBytes(source);
-            byte[] result = Hanlder.ComputeHash(sor);
+            byte[] result = Handler.ComputeHash(sor);
             StringBuilder strbul = new StringBuilder(40);
             foreach (var item in result)
             {
