@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Microsoft.Web.WebView2.Core;
 using LanriZo.Seewo.WinForm;
 using LanriZo.Live.Common;
 using Newtonsoft.Json;
@@ -26,11 +25,11 @@ namespace LanriZo.Live.Server
             webview.Source = new Uri(localPath);
             this.webview.Dock = System.Windows.Forms.DockStyle.Fill;
             //----------------------------webview2---------------------------
-            webview.CoreWebView2InitializationCompleted += new EventHandler<CoreWebView2InitializationCompletedEventArgs>((sender, e) =>
+            webview.CoreWebView2InitializationCompleted += (sender, e) =>
             {
                 //访问本地对象
                 webview.CoreWebView2.AddHostObjectToScript("winform", new RoomListFormCmd(this));
-            });
+            };
             this.Controls.Add(webview);
         }
 

@@ -153,7 +153,7 @@ namespace LanriZo.Live.Server
                     return;
                 }
 
-                dynamic result = JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["SeewoUrl"] + $"/api/live-room/add", body, "POST", accessToken));
+                dynamic result = JsonConvert.DeserializeObject<dynamic>(RequestHelper.HttpRequest(AppSetting.webconfig["SeewoUrl"] + "/api/live-room/add", body, "POST", accessToken));
                 if (result.code.ToString() == "401")
                 {
                     this.Invoke(new Action(() =>

@@ -96,7 +96,7 @@ namespace LanriZo.Live.Common
             }
 
             // Returns the removed value, or null when the key was absent.
-            return MemoryCache.Default.Remove(key); ;
+            return MemoryCache.Default.Remove(key);
         }
     }
 }

@@ -43,8 +43,7 @@ namespace LanriZo.Live.Common
         {
             var args = new BucketExistsArgs()
             .WithBucket(AppSetting.webconfig["Minio:BukectName"]);
-            bool found = await minio.BucketExistsAsync(args);
-            return found;
+            return await minio.BucketExistsAsync(args);
         }
 
         /// <summary>

@@ -24,7 +24,6 @@ namespace LanriZo.Live.Common
             try
             {
 
-                Encoding encoding = Encoding.UTF8;
                 HttpWebResponse httpWebResponse;
 
 
@@ -41,10 +40,10 @@ namespace LanriZo.Live.Common
                 httpWebRequest.ContentType = "application/json";
 
                 // Uppercased so a method like "post" is accepted.
-                httpWebRequest.Method = type.ToUpper().ToString();
+                httpWebRequest.Method = type.ToUpper();
 
                 if (!string.IsNullOrEmpty(jsonStr)) {
-                    byte[] buffer = encoding.GetBytes(jsonStr);
+                    byte[] buffer = Encoding.UTF8.GetBytes(jsonStr);
 
                     // ContentLength must be set before the request stream is opened.
                     httpWebRequest.ContentLength = buffer.Length;
